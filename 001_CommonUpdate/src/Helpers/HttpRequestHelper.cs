@@ -1,0 +1,213 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
+using Common.Infrastructure.Tools;
+using Common.Update.DataModels;
+using Common.Update.Interfaces;
+
+namespace Common.Update.Helpers
+{
+	public class HttpRequestHelper : IRequestHelper
+	{
+		private readonly BackgroundWorker _loadingWorker;
+
+		private VersionInfo _versionInfo;
+
+		private double _size;
+
+		private double _progress;
+
+		private const int BufferSize = 4096;
+
+		public Action<double> ProgressChanged
+		{
+			get;
+			set;
+		}
+
+		public Action<double> LoadingStarted
+		{
+			get;
+			set;
+		}
+
+		public Action<bool> LoadingFinished
+		{
+			get;
+			set;
+		}
+
+		public HttpRequestHelper()
+		{
+			_versionInfo = new VersionInfo();
+			_loadingWorker = new BackgroundWorker
+			{
+				WorkerReportsProgress = true,
+				WorkerSupportsCancellation = true
+			};
+			_loadingWorker.DoWork += OnDoWork;
+			_loadingWorker.ProgressChanged += OnProgressChanged;
+			_loadingWorker.RunWorkerCompleted += OnWorkCompleted;
+		}
+
+		public void DownloadApplicationAsync()
+		{
+			_loadingWorker.RunWorkerAsync();
+		}
+
+		public void FinishUpdate()
+		{
+			if (_loadingWorker.IsBusy)
+			{
+				_loadingWorker.CancelAsync();
+			}
+		}
+
+		public string GetInstallFileName()
+		{
+			return UrlHelper.FileInstaller;
+		}
+
+		public string GetActualVersion()
+		{
+			if (!_versionInfo.IsValid())
+			{
+				_versionInfo = GetVersionInfo();
+			}
+			return _versionInfo.Version;
+		}
+
+		public string GetUpdateDescription()
+		{
+			return GetRedirectedContent(_versionInfo.DescriptionUrl);
+		}
+
+		private double GetSize()
+		{
+			if (!_versionInfo.IsValid())
+			{
+				return 0.0;
+			}
+			using (HttpWebResponse httpWebResponse = GetResponse(_versionInfo.InstallerUrl, "HEAD"))
+			{
+				if (httpWebResponse == null)
+				{
+					return 0.0;
+				}
+				return Math.Round((double)httpWebResponse.ContentLength / 1000000.0, 2);
+			}
+		}
+
+		private void OnDoWork(object sender, DoWorkEventArgs e)
+		{
+			if (!_versionInfo.IsValid())
+			{
+				return;
+			}
+			using (HttpWebResponse httpWebResponse = GetResponse(_versionInfo.InstallerUrl, "GET"))
+			{
+				_size = GetSize();
+				Action<double> loadingStarted = LoadingStarted;
+				if (loadingStarted != null)
+				{
+					loadingStarted(_size);
+				}
+				using (Stream stream = httpWebResponse?.GetResponseStream())
+				{
+					using (FileStream fileStream = new FileStream(GetDownloadPath(), FileMode.Create))
+					{
+						byte[] array = new byte[BufferSize];
+						if (stream == null)
+						{
+							return;
+						}
+						int num = stream.Read(array, 0, array.Length);
+						_progress = 0.0;
+						while (num > 0)
+						{
+							if (_loadingWorker.CancellationPending)
+							{
+								e.Cancel = true;
+								break;
+							}
+							fileStream.Write(array, 0, num);
+							num = stream.Read(array, 0, array.Length);
+							_loadingWorker.ReportProgress(0);
+							_progress += 0.004096;
+						}
+					}
+				}
+			}
+		}
+
+		public string GetDownloadPath()
+		{
+			return Path.Combine(UrlHelper.AppSettingsFolder, GetInstallFileName());
+		}
+
+		private void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			LoadingFinished?.Invoke(File.Exists(GetDownloadPath()));
+		}
+
+		private void OnProgressChanged(object sender, ProgressChangedEventArgs e)
+		{
+			Action<double> progressChanged = ProgressChanged;
+			if (progressChanged != null)
+			{
+				progressChanged(Math.Round(_progress, 2));
+			}
+		}
+
+		private HttpWebResponse GetResponse(string url, string requestMethod = null)
+		{
+			HttpWebRequest httpWebRequest = WebRequest.CreateHttp(url);
+			if (!string.IsNullOrEmpty(requestMethod))
+			{
+				httpWebRequest.Method = requestMethod;
+			}
+			httpWebRequest.KeepAlive = true;
+			HttpWebResponse result = null;
+			try
+			{
+				result = (HttpWebResponse)httpWebRequest.GetResponse();
+			}
+			catch (WebException)
+			{
+			}
+			return result;
+		}
+
+		private VersionInfo GetVersionInfo()
+		{
+			VersionInfo versionInfo = new VersionInfo();
+			try
+			{
+				string url = GetRedirectedContent("http://updates.example");
+				VersionInfo versionInfo2 = new VersionInfo();
+				EncodingTool.FromXmlString<VersionInfo>(ref versionInfo2, url);
+				versionInfo2.CopyTo(versionInfo);
+			}
+			catch
+			{
+			}
+			return versionInfo;
+		}
+
+		private string GetRedirectedContent(string url)
+		{
+			string text = string.Empty;
+			try
+			{
+				WebClient webClient = new WebClient();
+				webClient.Headers.Add(HttpRequestHeader.UserAgent, "Other");
+				text = webClient.DownloadString(url);
+			}
+			catch
+			{
+			}
+			return text;
+		}
+	}
+}
