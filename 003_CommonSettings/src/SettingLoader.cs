@@ -45,6 +45,7 @@ namespace Common.Settings
         {
             try
             {
+                Directory.CreateDirectory(_settingsDirectory);
                 // delete old file
                 File.Delete(_settingFilePath);
 
