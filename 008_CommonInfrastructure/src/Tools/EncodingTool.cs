@@ -47,5 +47,23 @@ namespace Common.Infrastructure.Tools
                 }
             }
         }
+
+        /// <summary>
+        /// A fresh random token for one request to the licence and statistics hosts.
+        /// </summary>
+        public static string GetToken()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        public static string Utf8ToBase64(string text)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+        }
+
+        public static string ByteArrayToString(byte[] bytes)
+        {
+            return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
+        }
     }
 }

@@ -1,0 +1,10 @@
+namespace Common.Infrastructure.Helpers
+{
+    public static class StringExtensions
+    {
+        public static bool IsRaw(this string extension)
+        {
+            return ImageFileTypes.IsRaw(extension);
+        }
+    }
+}
