@@ -51,8 +51,8 @@ namespace Common.ImageExport
 
             int size = _trackingData.Count;
             string destination = ExportTargetEnumToString(exportTargetEnum);
-            // Duplicates of entry i are removed in place, so size shrinks and j steps back to
-            // re-check the entry that moved into slot j. For (jpg, 4000x3000, 0.5) three times,
+            // Duplicates of entry i are removed at their index j, so size shrinks and j steps back
+            // to re-check the entry that moved into slot j. For (jpg, 4000x3000, 0.5) three times,
             // one event with count 3 is sent.
             for (int i = 0; i < size; i++)
             {
@@ -61,7 +61,7 @@ namespace Common.ImageExport
                 {
                     if (_trackingData[i].Item1 == _trackingData[j].Item1 && _trackingData[i].Item2 == _trackingData[j].Item2 && _trackingData[i].Item3 == _trackingData[j].Item3)
                     {
-                        _trackingData.Remove(_trackingData[j]);
+                        _trackingData.RemoveAt(j);
                         size--;
                         count++;
                         j--;

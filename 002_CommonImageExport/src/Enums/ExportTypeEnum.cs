@@ -1,0 +1,11 @@
+namespace Common.ImageExport.Enums
+{
+    public enum ExportTypeEnum
+    {
+        File,
+        Facebook,
+        Twitter,
+        Restore,
+        RestoreAndShare
+    }
+}
