@@ -33,15 +33,16 @@ namespace MiplWrapper
         }
 
         /// <summary>
-        /// The picture at the given pixel size.
+        /// The picture fitted into the given pixel size, in its own proportions.
         /// </summary>
         public BitmapSource Scale(System.Drawing.Size size)
         {
-            if (size.Width <= 0 || size.Height <= 0 || size == GetSize())
+            double scale = System.Math.Min((double)size.Width / GetWidth(), (double)size.Height / GetHeight());
+            if (scale <= 0 || scale == 1)
             {
                 return Bitmap;
             }
-            var scaled = new TransformedBitmap(Bitmap, new ScaleTransform((double)size.Width / GetWidth(), (double)size.Height / GetHeight()));
+            var scaled = new TransformedBitmap(Bitmap, new ScaleTransform(scale, scale));
             scaled.Freeze();
             return scaled;
         }

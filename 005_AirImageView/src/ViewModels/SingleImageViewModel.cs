@@ -14,6 +14,7 @@ using Air.UI.Helpers;
 using Common.ImageExport;
 using Common.ImageExport.Enums;
 using Common.ImageLogic.ImageLogics;
+using ImageContainer = Common.ImageLogic.ImageLogics.ImageContainer;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.ImageLogics;
 using Common.Infrastructure.Interfaces;

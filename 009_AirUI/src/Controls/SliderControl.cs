@@ -21,11 +21,13 @@ namespace Air.UI.Controls
         public SliderControl()
         {
             var slider = new Slider { Minimum = 0, Maximum = 1, IsMoveToPointEnabled = true };
-            slider.SetBinding(RangeBase.ValueProperty, new System.Windows.Data.Binding(nameof(Value)) { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
+            slider.SetBinding(RangeBase.ValueProperty, new System.Windows.Data.Binding(nameof(Value)) { Source = this });
             slider.PreviewMouseDown += (sender, args) => _isActive = true;
             slider.PreviewKeyDown += (sender, args) => _isActive = true;
             slider.ValueChanged += (sender, args) =>
             {
+                // The bound value is set first, so the command reads the new one.
+                Value = args.NewValue;
                 if (_isActive)
                 {
                     ValueChangedCommand?.Execute(null);
