@@ -115,6 +115,7 @@ namespace Common.Update.Helpers
 				}
 				using (Stream stream = httpWebResponse?.GetResponseStream())
 				{
+					Directory.CreateDirectory(UrlHelper.AppSettingsFolder);
 					using (FileStream fileStream = new FileStream(GetDownloadPath(), FileMode.Create))
 					{
 						byte[] array = new byte[BufferSize];

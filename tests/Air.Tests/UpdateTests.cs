@@ -1,0 +1,65 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Common.Update.Helpers;
+using Xunit;
+
+namespace Air.Tests
+{
+    public class UpdateTests
+    {
+        private static bool Download(HttpRequestHelper helper)
+        {
+            // As on a new machine: the per-user folder is not there yet.
+            string userFolder = Path.GetDirectoryName(helper.GetDownloadPath());
+            if (Directory.Exists(userFolder))
+            {
+                Directory.Delete(userFolder, true);
+            }
+            var finished = new TaskCompletionSource<bool>();
+            helper.LoadingFinished = isLoaded => finished.TrySetResult(isLoaded);
+            helper.DownloadApplicationAsync();
+            Assert.True(finished.Task.Wait(10000));
+            return finished.Task.Result;
+        }
+
+        [Fact]
+        public void VersionDescriptionAndInstallerComeAsServed()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "updates")).FullName;
+            File.WriteAllText(Path.Combine(folder, "version.xml"),
+                "<VersionInfo><Version>2.1.0.0</Version><DescriptionUrl>http://updates.example/notes.txt</DescriptionUrl>" +
+                "<InstallerUrl>http://updates.example/setup.exe</InstallerUrl><StructureUrl>http://updates.example/version.xml</StructureUrl></VersionInfo>");
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "Faster export.");
+            byte[] installer = new byte[50000];
+            new System.Random(1).NextBytes(installer);
+            File.WriteAllBytes(Path.Combine(folder, "setup.exe"), installer);
+
+            using (var server = new UpdateServer.UpdateServer(folder, 0))
+            {
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", server.Port);
+                var helper = new HttpRequestHelper();
+
+                Assert.Equal("2.1.0.0", helper.GetActualVersion());
+                Assert.Equal("Faster export.", helper.GetUpdateDescription());
+                Assert.True(Download(helper));
+                Assert.Equal(installer, File.ReadAllBytes(helper.GetDownloadPath()));
+            }
+        }
+
+        [Fact]
+        public void UnreachableServerGivesNoVersionAndNoFile()
+        {
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
+            var helper = new HttpRequestHelper();
+
+            Assert.Equal(string.Empty, helper.GetActualVersion());
+            Assert.False(Download(helper));
+        }
+    }
+}
