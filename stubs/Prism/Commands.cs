@@ -14,7 +14,14 @@ namespace Prism.Commands
             _execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// A command can always run, so this never changes.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
 
         public bool CanExecute(object parameter)
         {

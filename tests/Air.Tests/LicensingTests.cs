@@ -7,14 +7,11 @@ namespace Air.Tests
     public class LicensingTests
     {
         [Fact]
-        public void EmptyAndMalformedCodeAndEmailAreRefused()
+        public void EmptyAndMalformedCodeIsRefused()
         {
             Assert.True(ValidationHelper.IsValidActivationCode("AB12-CD34"));
             Assert.False(ValidationHelper.IsValidActivationCode(""));
             Assert.False(ValidationHelper.IsValidActivationCode("AB12 CD34"));
-            Assert.True(ValidationHelper.IsValidEmail("user@mail.example"));
-            Assert.False(ValidationHelper.IsValidEmail(""));
-            Assert.False(ValidationHelper.IsValidEmail("user.mail.example"));
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace Common.Tracking.Trackers
 
         protected void Send(string category, string action, string label, string pluginName, object appData = null)
         {
-            WebTool.PostRequest(StatisticEvents, new
+            _ = WebTool.PostRequest(StatisticEvents, new
             {
                 UID = HardwareTool.GetUserHID(),
                 Date = DateTime.UtcNow.ToString("yyyyMMddHHmmss"),
