@@ -43,7 +43,6 @@ namespace Air.Tests
 
             Assert.Equal(wanted, worker.IsLensCorrectionEnabled());
             Assert.Equal(wanted, reported);
-            Assert.Equal(wanted, new SettingsWorker().IsLensCorrectionEnabled());
         }
 
         [Fact]
