@@ -72,7 +72,6 @@ namespace Common.Licensing.DataModels
         {
             try
             {
-                Directory.CreateDirectory(PathConstants.AppData);
                 File.WriteAllText(FilePath, this.GetJsonFromObject());
             }
             catch

@@ -6,7 +6,10 @@ namespace Common.Infrastructure.Constants
 {
     public static class PathConstants
     {
-        public static string AppData { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppTools.GetName());
+        /// <summary>
+        /// The program's per-user folder, made when first asked for.
+        /// </summary>
+        public static string AppData { get; } = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppTools.GetName())).FullName;
 
         public static string UserStyles { get; } = Directory.CreateDirectory(Path.Combine(AppData, "Styles")).FullName;
     }

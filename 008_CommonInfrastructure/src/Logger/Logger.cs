@@ -10,7 +10,6 @@ namespace Common.Logger
         {
             try
             {
-                Directory.CreateDirectory(PathConstants.AppData);
                 File.AppendAllText(Path.Combine(PathConstants.AppData, "crash.log"), $"{DateTime.Now:u} {exception}{Environment.NewLine}");
             }
             catch

@@ -73,7 +73,6 @@ namespace Common.Plugin.Helpers
         {
             try
             {
-                Directory.CreateDirectory(PathConstants.AppData);
                 File.WriteAllText(UserDataPath, encrypt(JsonConvert.SerializeObject(data)));
                 return true;
             }
