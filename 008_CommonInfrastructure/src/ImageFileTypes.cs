@@ -38,12 +38,4 @@ namespace Common.Infrastructure
             return extensions.Contains(extension, StringComparer.OrdinalIgnoreCase);
         }
     }
-
-    /// <summary>
-    /// The one cache of the viewer's processed pictures.
-    /// </summary>
-    public class CacheManager
-    {
-        public static CacheManager Instance { get; } = new CacheManager();
-    }
 }

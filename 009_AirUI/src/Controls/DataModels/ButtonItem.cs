@@ -1,15 +1,5 @@
 using Air.UI.Controls.Enums;
 
-namespace Air.UI.Controls.Enums
-{
-    public enum ExportButtonsEnum
-    {
-        Export,
-        Facebook,
-        Twitter
-    }
-}
-
 namespace Air.UI.Controls.DataModels
 {
     public class ButtonItem

@@ -11,25 +11,6 @@ using Common.Infrastructure.Events.CommonEvents.StyleSelectorEvents;
 using Common.Localization;
 using Prism.Events;
 
-namespace Air.UI.Controls.StyleSelector.ViewModels
-{
-    /// <summary>
-    /// A style file of the user's collection.
-    /// </summary>
-    public class StyleViewModel
-    {
-        public StyleViewModel(string path)
-        {
-            Preset = path;
-            OriginalName = Path.GetFileNameWithoutExtension(path);
-        }
-
-        public string Preset { get; }
-
-        public string OriginalName { get; }
-    }
-}
-
 namespace Air.UI.Controls.StyleSelector.Views
 {
     /// <summary>

@@ -1,0 +1,9 @@
+namespace Air.UI.Controls.Enums
+{
+    public enum ExportButtonsEnum
+    {
+        Export,
+        Facebook,
+        Twitter
+    }
+}
