@@ -55,6 +55,10 @@ namespace Air
             MenuItem applyToAll = NewItem("MenuViewModel.ApplyToAllCommand", "IsApplyToAllVisibile");
             applyToAll.Header = "Apply to All".Translate();
             menu.Items.Add(applyToAll);
+            menu.Items.Add(NewItem("Help", LicensingModel.Instance.ShowHelp));
+            menu.Items.Add(NewItem("Support", LicensingModel.Instance.ShowSupport));
+            menu.Items.Add(NewItem("Pricing plans", LicensingModel.Instance.ShowPricingPlans));
+            menu.Items.Add(NewItem("Activation", LicensingModel.Instance.ShowActivation));
             dock.Children.Add(menu);
             dock.Children.Add(view);
             window.Content = dock;

@@ -24,5 +24,12 @@ namespace Air.Tests
             Assert.False(WebTool.IsEmailValid("user mail@mail.example"));
             Assert.False(WebTool.IsEmailValid(""));
         }
+
+        [Fact]
+        public void MachineWithNetworkIsOnlineWithoutTheLicenceHost()
+        {
+            // This machine reaches its package registries, but no licence host.
+            Assert.True(WebTool.IsOnline());
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -12,8 +13,6 @@ namespace Common.Infrastructure.Tools
 {
     public static class WebTool
     {
-        private const string OnlineCheckUrl = "https://api.example";
-
         public static string GetJsonFromObject(this object value)
         {
             return JsonConvert.SerializeObject(value);
@@ -25,26 +24,11 @@ namespace Common.Infrastructure.Tools
         }
 
         /// <summary>
-        /// Online when the licence host answers at all, an error status included.
+        /// Online when this machine has a network connection.
         /// </summary>
         public static bool IsOnline()
         {
-            try
-            {
-                var request = WebRequest.CreateHttp(OnlineCheckUrl);
-                request.Method = "HEAD";
-                request.Timeout = 5000;
-                request.GetResponse().Close();
-                return true;
-            }
-            catch (WebException ex)
-            {
-                return ex.Response != null;
-            }
-            catch
-            {
-                return false;
-            }
+            return NetworkInterface.GetIsNetworkAvailable();
         }
 
         public static bool IsEmailValid(string email)
