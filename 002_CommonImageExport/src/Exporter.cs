@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -44,7 +45,13 @@ namespace Common.ImageExport
             if (parameters != null)
             {
                 string ext = ParameterConverter.GetExtension(ParameterConverter.Convert(parameters, image.GetFileExtention()).Ext, image.GetFileExtention());
-                filePath = Path.Combine(parameters.Folder, Path.GetFileNameWithoutExtension(original) + ext);
+                string name = Path.GetFileNameWithoutExtension(original);
+                filePath = Path.Combine(parameters.Folder, name + ext);
+                // An export to disk never replaces the photo it is made from.
+                if (string.Equals(Path.GetFullPath(filePath), Path.GetFullPath(original), StringComparison.OrdinalIgnoreCase))
+                {
+                    filePath = Path.Combine(parameters.Folder, name + "_export" + ext);
+                }
             }
 
             await _exportModel.ExportAsync(image, parameters ?? new ExportParameters(), filePath, CancellationToken.None, isTrial,

@@ -1,6 +1,7 @@
 // Stand-in for the image engine (a renderer that can't be had here): it decodes and encodes with
 // WPF's codecs and hands pictures back unprocessed at the asked size.
 using System;
+using System.IO;
 using System.Windows.Media.Imaging;
 using MiplWrapper;
 using Size = System.Drawing.Size;
@@ -36,8 +37,12 @@ namespace Common.Core
 
         public Size GetOriginalSize()
         {
-            BitmapFrame frame = BitmapDecoder.Create(new Uri(ImagePath), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0];
-            return new Size(frame.PixelWidth, frame.PixelHeight);
+            // The header is read from a stream that is closed on return, so the file is not held.
+            using (FileStream stream = File.OpenRead(ImagePath))
+            {
+                BitmapFrame frame = BitmapDecoder.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0];
+                return new Size(frame.PixelWidth, frame.PixelHeight);
+            }
         }
 
         public void OpenThumbnail(Size size)

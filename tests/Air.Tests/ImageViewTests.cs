@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Air.ImageView.Models;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.CommonEvents.ProgressOperationEvents;
@@ -25,6 +26,19 @@ namespace Air.Tests
 
             Assert.Equal(new[] { "Analyzing Image...", "Detecting Scene Objects...", "Analyzing Image..." }, statuses);
             Assert.Equal(new[] { true, false, true }, started);
+        }
+
+        [Fact]
+        public void ExportTipIsShownWhereTheStatusIs()
+        {
+            var model = new ProgressStatusModel();
+            var statuses = new List<string>();
+            model.ExportStatusChanged += statuses.Add;
+
+            EventContainer.EventInstance.EventAggregator.GetEvent<TipChanged>().Publish();
+
+            var tips = File.ReadAllLines(Path.Combine(ProgressTests.SourceFolder(), "../../007_Common/src/Progress/Resources/Tips.txt"));
+            Assert.Contains(Assert.Single(statuses), tips);
         }
     }
 }

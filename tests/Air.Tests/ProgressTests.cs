@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading;
 using Common.ImageLogic.ImageLogics;
 using Common.Progress;
-using Common.Progress.Collections;
 using Common.Settings;
 using Xunit;
 
@@ -85,13 +84,6 @@ namespace Air.Tests
             Assert.Equal(0, state.Itteration);
         }
 
-        [Fact]
-        public void TipIsOneOfTheShippedLines()
-        {
-            var lines = File.ReadAllLines(Path.Combine(SourceFolder(), "../../007_Common/src/Progress/Resources/Tips.txt"));
-            Assert.Contains(new TipsCollection().GetNextTip(), lines);
-        }
-    
         internal static string SourceFolder([CallerFilePath] string source = null)
         {
             return Path.GetDirectoryName(source);

@@ -5,6 +5,7 @@ using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.CommonEvents.ProgressOperationEvents;
 using Common.Infrastructure.Interfaces;
 using Common.Progress;
+using Common.Progress.Collections;
 using Prism.Events;
 
 namespace Air.ImageView.Models
@@ -18,6 +19,7 @@ namespace Air.ImageView.Models
 
         protected readonly IEventAggregator _eventAggregator;
         protected readonly IProgressStatusCollection _progressStatusCollection;
+        private readonly TipsCollection _tipsCollection = new TipsCollection();
 
         private bool _isStarted;
         #endregion Private Fields
@@ -42,6 +44,8 @@ namespace Air.ImageView.Models
             _progressStatusCollection = new ImportProgressStatusCollection();
 
             _eventAggregator.GetEvent<ProgressStatusChanged>().Subscribe(OnProgressInfoChanged);
+            // A tip is shown where the status is.
+            _eventAggregator.GetEvent<TipChanged>().Subscribe(() => RaiseExportProgressChanged(_tipsCollection.GetNextTip()));
         }
         #endregion Constructor
 
