@@ -11,8 +11,10 @@ using System.Windows.Threading;
 using Air.ImageView.Views;
 using Air.UI.Controls;
 using Common.ImageLoader;
+using Common.ImageLogic.ImageLogics.ImageContainer;
 using Common.Infrastructure;
 using Common.Infrastructure.Events;
+using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Tools;
 using Common.Licensing.Models;
 using Common.Localization;
@@ -51,6 +53,7 @@ namespace Air
             menu.Items.Add(NewItem("Open...", () => Import(files => Importer.Instance.AddResetImagesOnButton(files))));
             menu.Items.Add(NewItem("Add...", () => Import(files => Importer.Instance.AddImagesOnHeader(files))));
             menu.Items.Add(NewItem("Sample image", () => Report(Importer.Instance.AddSampleImages())));
+            menu.Items.Add(NewItem("Next photo", SelectNextImage));
             menu.Items.Add(NewItem("MenuViewModel.LensCorrectionTitle", "MenuViewModel.LensCorrectionCommand", "MenuViewModel.IsLensCorrectionEnabled"));
             MenuItem applyToAll = NewItem("MenuViewModel.ApplyToAllCommand", "IsApplyToAllVisibile");
             applyToAll.Header = "Apply to All".Translate();
@@ -91,6 +94,18 @@ namespace Air
             item.SetBinding(MenuItem.CommandProperty, commandPath);
             item.SetBinding(UIElement.IsEnabledProperty, isEnabledPath);
             return item;
+        }
+
+        /// <summary>
+        /// Selects the photo after the selected one, the first after the last.
+        /// </summary>
+        private static void SelectNextImage()
+        {
+            List<IFullImage> images = AllImages.InstanceGet.GetAllFullImages().ToList();
+            if (images.Count > 0)
+            {
+                AllImages.InstanceSet.SelectImage(images[(images.IndexOf(AllImages.InstanceGet.GetSelectedFullImage()) + 1) % images.Count]);
+            }
         }
 
         private static void Import(Func<IEnumerable<string>, Task<List<string>>> import)

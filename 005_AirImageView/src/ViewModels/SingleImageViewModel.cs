@@ -654,6 +654,11 @@ namespace Air.ImageView.ViewModels
         {
             IsExporting = isExporting;
             CheckControlsVisibility();
+            // The last export status is not left on screen once the export is over.
+            if (!isExporting)
+            {
+                ExportProcessText = string.Empty;
+            }
         }
 
         /// <summary>

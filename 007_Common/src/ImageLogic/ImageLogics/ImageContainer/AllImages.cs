@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.CommonEvents.ImagesListEvents;
+using Common.Infrastructure.Events.CommonEvents.NavigationEvents;
 using Common.Infrastructure.Interfaces;
 
 namespace Common.ImageLogic.ImageLogics.ImageContainer
@@ -63,13 +65,20 @@ namespace Common.ImageLogic.ImageLogics.ImageContainer
             }
         }
 
+        /// <summary>
+        /// Empties the list; the viewer is sent back to its start and told of each removed image.
+        /// </summary>
         public void ClearSession()
         {
+            List<IFullImage> removed;
             lock (_images)
             {
+                removed = _images.ToList();
                 _images.Clear();
                 _selected = null;
             }
+            EventContainer.EventInstance.EventAggregator.GetEvent<NavigateToModule>().Publish(NavigateModuleNamesEnum.StartView);
+            removed.ForEach(EventContainer.EventInstance.EventAggregator.GetEvent<ImageRemove>().Publish);
         }
 
         public void AddImage(IFullImage image)
