@@ -9,7 +9,7 @@ namespace Air.Tests
 {
     public class UpdateTests
     {
-        private static bool Download(HttpRequestHelper helper)
+        private static bool Download(HttpRequestHelper helper, bool cancel = false)
         {
             // As on a new machine: the per-user folder is not there yet.
             string userFolder = Path.GetDirectoryName(helper.GetDownloadPath());
@@ -20,6 +20,10 @@ namespace Air.Tests
             var finished = new TaskCompletionSource<bool>();
             helper.LoadingFinished = isLoaded => finished.TrySetResult(isLoaded);
             helper.DownloadApplicationAsync();
+            if (cancel)
+            {
+                helper.FinishUpdate();
+            }
             Assert.True(finished.Task.Wait(10000));
             return finished.Task.Result;
         }
@@ -45,6 +49,28 @@ namespace Air.Tests
                 Assert.Equal("Faster export.", helper.GetUpdateDescription());
                 Assert.True(Download(helper));
                 Assert.Equal(installer, File.ReadAllBytes(helper.GetDownloadPath()));
+
+                // A cancelled download is not a loaded installer, whatever it left on disk.
+                Assert.False(Download(helper, true));
+            }
+        }
+
+        [Fact]
+        public void MissingInstallerLeavesNoFile()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "updates-missing")).FullName;
+            File.WriteAllText(Path.Combine(folder, "version.xml"),
+                "<VersionInfo><Version>2.1.0.0</Version><DescriptionUrl>http://updates.example/notes.txt</DescriptionUrl>" +
+                "<InstallerUrl>http://updates.example/setup.exe</InstallerUrl><StructureUrl>http://updates.example/version.xml</StructureUrl></VersionInfo>");
+
+            using (var server = new UpdateServer.UpdateServer(folder, 0))
+            {
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", server.Port);
+                var helper = new HttpRequestHelper();
+
+                Assert.Equal("2.1.0.0", helper.GetActualVersion());
+                Assert.False(Download(helper));
+                Assert.False(File.Exists(helper.GetDownloadPath()));
             }
         }
 

@@ -115,14 +115,14 @@ namespace Common.Update.Helpers
 				}
 				using (Stream stream = httpWebResponse?.GetResponseStream())
 				{
+					if (stream == null)
+					{
+						return;
+					}
 					Directory.CreateDirectory(UrlHelper.AppSettingsFolder);
 					using (FileStream fileStream = new FileStream(GetDownloadPath(), FileMode.Create))
 					{
 						byte[] array = new byte[BufferSize];
-						if (stream == null)
-						{
-							return;
-						}
 						int num = stream.Read(array, 0, array.Length);
 						_progress = 0.0;
 						while (num > 0)
@@ -133,10 +133,11 @@ namespace Common.Update.Helpers
 								break;
 							}
 							fileStream.Write(array, 0, num);
+							_progress += num / 1000000.0;
 							num = stream.Read(array, 0, array.Length);
 							_loadingWorker.ReportProgress(0);
-							_progress += 0.004096;
 						}
+						e.Result = !e.Cancel;
 					}
 				}
 			}
@@ -149,7 +150,9 @@ namespace Common.Update.Helpers
 
 		private void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			LoadingFinished?.Invoke(File.Exists(GetDownloadPath()));
+			// Only a download that read the whole installer counts: not a cancelled, failed or
+			// refused one, whatever file an earlier download left.
+			LoadingFinished?.Invoke(!e.Cancelled && e.Error == null && e.Result is bool isLoaded && isLoaded);
 		}
 
 		private void OnProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -201,9 +204,11 @@ namespace Common.Update.Helpers
 			string text = string.Empty;
 			try
 			{
-				WebClient webClient = new WebClient();
-				webClient.Headers.Add(HttpRequestHeader.UserAgent, "Other");
-				text = webClient.DownloadString(url);
+				using (WebClient webClient = new WebClient())
+				{
+					webClient.Headers.Add(HttpRequestHeader.UserAgent, "Other");
+					text = webClient.DownloadString(url);
+				}
 			}
 			catch
 			{
