@@ -47,8 +47,8 @@ namespace Common.ImageExport
         }
 
         /// <summary>
-        /// Renders the image with the current settings and writes it to filePath; cancellation and
-        /// any failure end the export silently.
+        /// Renders the image with the current settings and writes it to filePath; cancellation ends
+        /// the export silently, and any failure reaches the caller.
         /// </summary>
         internal async Task ExportAsync(
             IFullImage fullImage,
@@ -139,10 +139,10 @@ namespace Common.ImageExport
                     return;
                 }
 
-                // An existing target that cannot be deleted stops the export.
+                // An existing target that cannot be deleted stops the export as a failure.
                 if (!DeleteFile(filePath))
                 {
-                    return;
+                    throw new IOException("The existing file " + filePath + " cannot be replaced.");
                 }
 
                 await Task.Run(() =>
@@ -169,7 +169,7 @@ namespace Common.ImageExport
                     }
                 });
             }
-            catch
+            catch (OperationCanceledException)
             {
                 return;
             }

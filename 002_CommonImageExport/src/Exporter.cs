@@ -11,6 +11,8 @@ using Common.Infrastructure.Enums;
 using Common.Infrastructure.Events;
 using Common.Infrastructure.Events.CommonEvents.ExportEvents;
 using Common.Infrastructure.Interfaces;
+using Common.Localization;
+using Common.MessageDialog;
 using Common.Plugin;
 using Common.Settings;
 using Prism.Events;
@@ -54,8 +56,18 @@ namespace Common.ImageExport
                 }
             }
 
-            await _exportModel.ExportAsync(image, parameters ?? new ExportParameters(), filePath, CancellationToken.None, isTrial,
-                PluginManager.Instance.IsPluginMode, StyleHelper.GetSelectedStyleByImage(image));
+            try
+            {
+                await _exportModel.ExportAsync(image, parameters ?? new ExportParameters(), filePath, CancellationToken.None, isTrial,
+                    PluginManager.Instance.IsPluginMode, StyleHelper.GetSelectedStyleByImage(image));
+            }
+            catch (Exception)
+            {
+                // A failed export is neither counted nor sounded as done: the user is told.
+                MessageBoxWorker.Instance.ShowMessage("The photo could not be exported. Please try again.".Translate(), "Something went wrong".Translate());
+                _eventAggregator.GetEvent<ExportFinished>().Publish();
+                return;
+            }
             _downloadTracker.AddTrackingData(image);
             _downloadTracker.TrackLoadEvent(ExportTypeEnum.File);
             SoundWorker.Instance.PlayComplete();
