@@ -47,6 +47,7 @@ namespace Air.ImageView.Models
         private LoadingModel _imageLoader;
 
         private CancellationTokenSource _cancellationTokenSource;
+        private readonly object _selectionLock = new object();
         private SubscriptionToken _subscriptionToken;
         #endregion
         #region PublicFields
@@ -387,16 +388,21 @@ namespace Air.ImageView.Models
                     return;
                 }
                 // The previous load is cancelled before the null check, so selecting nothing still
-                // stops the old work.
-                CancelProcessing();
-
-                if (fullImage == null)
+                // stops the old work. Cancelling and replacing happen under one lock, so two
+                // selections at once cannot both replace a source that neither cancels.
+                CancellationTokenSource tokenSource;
+                lock (_selectionLock)
                 {
-                    return;
+                    CancelProcessing();
+
+                    if (fullImage == null)
+                    {
+                        return;
+                    }
+                    // Each load gets a new token source; the old one is only cancelled, never
+                    // disposed.
+                    tokenSource = _cancellationTokenSource = new CancellationTokenSource();
                 }
-                // Each load gets a new token source; the old one is only cancelled, never
-                // disposed.
-                _cancellationTokenSource = new CancellationTokenSource();
 
                 // Invoke waits, so the thumbnail is shown before the slower full-size load begins.
                 Application.Current.Dispatcher.Invoke(() => RaiseThumbnailLoaded(fullImage));
@@ -407,7 +413,7 @@ namespace Air.ImageView.Models
                 string cameraInfo = hideCameraInfo ? string.Empty : GetCameraInfo(fullImage);
                 RaiseCameraInfoChanged(cameraInfo);
 
-                await _imageLoader.GetFitToScreenImagesAsync(fullImage, _cancellationTokenSource.Token, amount:1d, isOnlyThumbnail: false);
+                await _imageLoader.GetFitToScreenImagesAsync(fullImage, tokenSource.Token, amount:1d, isOnlyThumbnail: false);
             });
         }
 
@@ -652,8 +658,9 @@ namespace Air.ImageView.Models
         public void DpiChanged(Image image, int pixelWidth, int pixelHeight)
         {
             DpiScale dpi = VisualTreeHelper.GetDpi(image);
-            // The bitmap is created empty and nothing is drawn into it before it is passed on.
-            RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(pixelWidth, pixelHeight, dpi.DpiScaleX, dpi.DpiScaleY, PixelFormats.Default);
+            // The image is drawn into a bitmap at the screen's pixels per inch before it is passed on.
+            RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap(pixelWidth, pixelHeight, dpi.PixelsPerInchX, dpi.PixelsPerInchY, PixelFormats.Default);
+            renderTargetBitmap.Render(image);
             ImageRenderedForNewDpi?.Invoke(BitmapFrame.Create(renderTargetBitmap));
         }
 

@@ -111,6 +111,13 @@ namespace Air.ImageView.Models
         #region Private Methods
         private async void ApplyToAllImages()
         {
+            // With no selected image there is nothing to copy to the others.
+            var baseImage = AllImages.InstanceGet.GetSelectedFullImage();
+            if (baseImage == null)
+            {
+                return;
+            }
+
             // The flag is cleared before work starts so a second call during this run cancels it.
             _isApplyToAllFinished = false;
             CancelProcessing();
@@ -118,10 +125,8 @@ namespace Air.ImageView.Models
             _cancellationTokenSource = new CancellationTokenSource();
             CancellationToken token = _cancellationTokenSource.Token;
 
-            // The selected image's style and amount are copied to every image before rendering; a
-            // null selected image throws at the amount line.
+            // The selected image's style and amount are copied to every image before rendering.
             StyleHelper.ApplySelectedStyleToAllImages();
-            var baseImage = AllImages.InstanceGet.GetSelectedFullImage();
             var amount = baseImage.ProcessAmount;
             // A copy of the list is iterated so images added or removed during the awaits do not
             // break the loop.
