@@ -141,19 +141,20 @@ namespace Common.ImageLoader.Models
 				GetOriginalImage( processingSize );
 
 				var image = loader.Image;
-				var width = image.GetWidth();
-				var height = image.GetHeight();
-
-				WindowSizeResolver.Instance.SetImageSize( new System.Windows.Size( width, height ) );
-				WindowSizeResolver.Instance.UpdateSingleImageSize( _mainWindow.CurrentScreenSettings.ScaledWorkingArea );
-
-				System.Windows.Size imageViewSize = WindowSizeResolver.Instance.GetSingleImageSize();
-				// The size passed in is overwritten by the single-image view size for the current
-				// screen.
-				processingSize = new Size( (int)imageViewSize.Width, (int)imageViewSize.Height );
 
 				if( image != null )
 				{
+					var width = image.GetWidth();
+					var height = image.GetHeight();
+
+					WindowSizeResolver.Instance.SetImageSize( new System.Windows.Size( width, height ) );
+					WindowSizeResolver.Instance.UpdateSingleImageSize( _mainWindow.CurrentScreenSettings.ScaledWorkingArea );
+
+					System.Windows.Size imageViewSize = WindowSizeResolver.Instance.GetSingleImageSize();
+					// The size passed in is overwritten by the single-image view size for the current
+					// screen.
+					processingSize = new Size( (int)imageViewSize.Width, (int)imageViewSize.Height );
+
 					var imageSize = image.GetSize();
 
 					processor.AddImageLayer( image, 1u );
@@ -237,6 +238,10 @@ namespace Common.ImageLoader.Models
 
 		private FullImage ProcessOnlyTumbnail( string correctPath, Common.Core.ImageLoader loader, Size processingSize, double amount, ProcessorWrapper processor, uint nextLayerId, Size imageSize, BitmapSource preparedImage, bool useColorTemperature )
 		{
+			// As for the full image, the processed image is the top layer at full opacity, so it is
+			// processed before it is read.
+			processor.SetLayerOpacity( nextLayerId, 1f );
+			processor.StartProcessing( imageSize, processingSize );
 			processor.SetLayerOpacity( nextLayerId - 1, (float)amount );
 			processor.SetLayerOpacity( nextLayerId, (float)amount );
 			var tumSize = GetTumbSize( out BitmapSource originalImage, processor, imageSize );
