@@ -149,6 +149,7 @@ namespace Common.ImageExport
             _psi.UseShellExecute = false;
             _psi.RedirectStandardOutput = true;
             _psi.RedirectStandardError = true;
+            _stdOut = _stdErr = string.Empty;
 
             try
             {
@@ -176,10 +177,10 @@ namespace Common.ImageExport
             }
             catch
             {
+                // A tool that cannot be started is an error to the callers, not an empty answer.
+                _stdErr = "Error";
             }
 
-            // On failure the text from the previous run is still held in these fields and is
-            // returned again.
             return _stdOut + _stdErr;
         }
     }

@@ -424,7 +424,7 @@ namespace Common.Licensing.Models
 			foreach (KeyValuePair<string, string> datum in data)
 			{
 				list.Add(datum.Value);
-				list2.Add(datum.Key + "=" + datum.Value);
+				list2.Add(datum.Key + "=" + WebUtility.UrlEncode(datum.Value));
 			}
 			list.Add(_md5HashKey);
 			string str = GetMd5Hash(Aggregate(list, ""));
@@ -514,7 +514,8 @@ namespace Common.Licensing.Models
 			string text4 = text2 + " " + text3;
 			List<string> devicePropertyList = HardwareTool.GetDevicePropertyList("Win32_Processor", "Name");
 			string text5 = Aggregate(devicePropertyList, ";");
-			string text6 = HardwareTool.GetDevicePropertyList("Win32_PhysicalMemory", "Capacity").FirstOrDefault();
+			List<string> memoryList = HardwareTool.GetDevicePropertyList("Win32_PhysicalMemory", "Capacity");
+			string text6 = memoryList.Count > 0 ? memoryList.Sum(capacity => ulong.TryParse(capacity, out ulong bytes) ? (decimal)bytes : 0).ToString() : null;
 			string text7 = BytesToGbytes(text6) + "Gb";
 			List<string> devicePropertyList2 = HardwareTool.GetDevicePropertyList("Win32_VideoController", "Name");
 			List<string> devicePropertyList3 = HardwareTool.GetDevicePropertyList("Win32_VideoController", "AdapterRAM");
@@ -825,7 +826,7 @@ namespace Common.Licensing.Models
 
 		private string GetCurrentResolution()
 		{
-			return GetResolution(System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size);
+			return GetResolution(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size);
 		}
 
 		private List<string> GeAllResolutions()

@@ -123,6 +123,7 @@ namespace Common.Progress
         public void Dispose()
         {
             _timer.Elapsed -= TimerOnElapsed;
+            _timer.Dispose();
         }
     }
 }
