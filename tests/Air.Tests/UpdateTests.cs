@@ -1,6 +1,7 @@
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Common.Update.Helpers;
 using Xunit;
@@ -9,6 +10,10 @@ namespace Air.Tests
 {
     public class UpdateTests
     {
+        private const string VersionXml =
+            "<VersionInfo><Version>2.1.0.0</Version><DescriptionUrl>http://updates.example/notes.txt</DescriptionUrl>" +
+            "<InstallerUrl>http://updates.example/setup.exe</InstallerUrl><StructureUrl>http://updates.example/version.xml</StructureUrl></VersionInfo>";
+
         private static bool Download(HttpRequestHelper helper, bool cancel = false)
         {
             // As on a new machine: the per-user folder is not there yet.
@@ -33,8 +38,7 @@ namespace Air.Tests
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "updates")).FullName;
             File.WriteAllText(Path.Combine(folder, "version.xml"),
-                "<VersionInfo><Version>2.1.0.0</Version><DescriptionUrl>http://updates.example/notes.txt</DescriptionUrl>" +
-                "<InstallerUrl>http://updates.example/setup.exe</InstallerUrl><StructureUrl>http://updates.example/version.xml</StructureUrl></VersionInfo>");
+                VersionXml);
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "Faster export.");
             byte[] installer = new byte[50000];
             new System.Random(1).NextBytes(installer);
@@ -60,8 +64,7 @@ namespace Air.Tests
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "updates-missing")).FullName;
             File.WriteAllText(Path.Combine(folder, "version.xml"),
-                "<VersionInfo><Version>2.1.0.0</Version><DescriptionUrl>http://updates.example/notes.txt</DescriptionUrl>" +
-                "<InstallerUrl>http://updates.example/setup.exe</InstallerUrl><StructureUrl>http://updates.example/version.xml</StructureUrl></VersionInfo>");
+                VersionXml);
 
             using (var server = new UpdateServer.UpdateServer(folder, 0))
             {
@@ -72,6 +75,39 @@ namespace Air.Tests
                 Assert.False(Download(helper));
                 Assert.False(File.Exists(helper.GetDownloadPath()));
             }
+        }
+
+        [Fact]
+        public void BrokenOffInstallerIsNotLoaded()
+        {
+            // The connection closes after 1000 of the 100000 bytes that the installer announces.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        var reader = new StreamReader(client.GetStream());
+                        string request = reader.ReadLine();
+                        while (reader.ReadLine().Length > 0)
+                        {
+                        }
+                        bool isInstaller = request.Contains("setup.exe");
+                        byte[] body = Encoding.ASCII.GetBytes(isInstaller ? new string('x', 1000) : VersionXml);
+                        byte[] head = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {(isInstaller ? 100000 : body.Length)}\r\nConnection: close\r\n\r\n");
+                        client.GetStream().Write(head, 0, head.Length);
+                        client.GetStream().Write(body, 0, request.StartsWith("HEAD") ? 0 : body.Length);
+                    }
+                }
+            });
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            var helper = new HttpRequestHelper();
+
+            Assert.Equal("2.1.0.0", helper.GetActualVersion());
+            Assert.False(Download(helper));
+            listener.Stop();
         }
 
         [Fact]

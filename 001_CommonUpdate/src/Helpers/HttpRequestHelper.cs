@@ -137,7 +137,8 @@ namespace Common.Update.Helpers
 							num = stream.Read(array, 0, array.Length);
 							_loadingWorker.ReportProgress(0);
 						}
-						e.Result = !e.Cancel;
+						// A body that ends before its announced length was broken off.
+						e.Result = !e.Cancel && (httpWebResponse.ContentLength < 0 || fileStream.Length == httpWebResponse.ContentLength);
 					}
 				}
 			}
