@@ -37,8 +37,7 @@ namespace Air.Tests
         public void VersionDescriptionAndInstallerComeAsServed()
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "updates")).FullName;
-            File.WriteAllText(Path.Combine(folder, "version.xml"),
-                VersionXml);
+            File.WriteAllText(Path.Combine(folder, "version.xml"), VersionXml);
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "Faster export.");
             byte[] installer = new byte[50000];
             new System.Random(1).NextBytes(installer);
@@ -63,8 +62,7 @@ namespace Air.Tests
         public void MissingInstallerLeavesNoFile()
         {
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "updates-missing")).FullName;
-            File.WriteAllText(Path.Combine(folder, "version.xml"),
-                VersionXml);
+            File.WriteAllText(Path.Combine(folder, "version.xml"), VersionXml);
 
             using (var server = new UpdateServer.UpdateServer(folder, 0))
             {

@@ -138,7 +138,7 @@ namespace Common.Update.Helpers
 							_loadingWorker.ReportProgress(0);
 						}
 						// A body that ends before its announced length was broken off.
-						e.Result = !e.Cancel && (httpWebResponse.ContentLength < 0 || fileStream.Length == httpWebResponse.ContentLength);
+						e.Result = httpWebResponse.ContentLength < 0 || fileStream.Length == httpWebResponse.ContentLength;
 					}
 				}
 			}
