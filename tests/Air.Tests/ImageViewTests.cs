@@ -37,7 +37,7 @@ namespace Air.Tests
 
             EventContainer.EventInstance.EventAggregator.GetEvent<TipChanged>().Publish();
 
-            var tips = File.ReadAllLines(Path.Combine(ProgressTests.SourceFolder(), "../../007_Common/src/Progress/Resources/Tips.txt"));
+            var tips = File.ReadAllLines(Path.Combine(ProgressTests.SourceFolder(), "../../Common/Progress/Resources/Tips.txt"));
             Assert.Contains(Assert.Single(statuses), tips);
         }
     }
