@@ -95,7 +95,7 @@ namespace Common.Update.Helpers
 				{
 					return 0.0;
 				}
-				return Math.Round((double)httpWebResponse.ContentLength / 1000000.0, 2);
+				return Math.Round(httpWebResponse.ContentLength / 1000000.0, 2);
 			}
 		}
 
@@ -108,11 +108,7 @@ namespace Common.Update.Helpers
 			using (HttpWebResponse httpWebResponse = GetResponse(_versionInfo.InstallerUrl, "GET"))
 			{
 				_size = GetSize();
-				Action<double> loadingStarted = LoadingStarted;
-				if (loadingStarted != null)
-				{
-					loadingStarted(_size);
-				}
+				LoadingStarted?.Invoke(_size);
 				using (Stream stream = httpWebResponse?.GetResponseStream())
 				{
 					if (stream == null)
@@ -122,19 +118,19 @@ namespace Common.Update.Helpers
 					Directory.CreateDirectory(UrlHelper.AppSettingsFolder);
 					using (FileStream fileStream = new FileStream(GetDownloadPath(), FileMode.Create))
 					{
-						byte[] array = new byte[BufferSize];
-						int num = stream.Read(array, 0, array.Length);
+						byte[] buffer = new byte[BufferSize];
+						int bytesRead = stream.Read(buffer, 0, buffer.Length);
 						_progress = 0.0;
-						while (num > 0)
+						while (bytesRead > 0)
 						{
 							if (_loadingWorker.CancellationPending)
 							{
 								e.Cancel = true;
 								break;
 							}
-							fileStream.Write(array, 0, num);
-							_progress += num / 1000000.0;
-							num = stream.Read(array, 0, array.Length);
+							fileStream.Write(buffer, 0, bytesRead);
+							_progress += bytesRead / 1000000.0;
+							bytesRead = stream.Read(buffer, 0, buffer.Length);
 							_loadingWorker.ReportProgress(0);
 						}
 						// A body that ends before its announced length was broken off.
@@ -158,11 +154,7 @@ namespace Common.Update.Helpers
 
 		private void OnProgressChanged(object sender, ProgressChangedEventArgs e)
 		{
-			Action<double> progressChanged = ProgressChanged;
-			if (progressChanged != null)
-			{
-				progressChanged(Math.Round(_progress, 2));
-			}
+			ProgressChanged?.Invoke(Math.Round(_progress, 2));
 		}
 
 		private HttpWebResponse GetResponse(string url, string requestMethod = null)
@@ -189,10 +181,10 @@ namespace Common.Update.Helpers
 			VersionInfo versionInfo = new VersionInfo();
 			try
 			{
-				string url = GetRedirectedContent("http://updates.example");
-				VersionInfo versionInfo2 = new VersionInfo();
-				EncodingTool.FromXmlString<VersionInfo>(ref versionInfo2, url);
-				versionInfo2.CopyTo(versionInfo);
+				string xml = GetRedirectedContent(UrlHelper.UrlUpdateServer);
+				VersionInfo loadedVersionInfo = new VersionInfo();
+				EncodingTool.FromXmlString<VersionInfo>(ref loadedVersionInfo, xml);
+				loadedVersionInfo.CopyTo(versionInfo);
 			}
 			catch
 			{

@@ -14,13 +14,12 @@ namespace Common.Update.Helpers
 		{
 			Version version = Assembly.GetEntryAssembly().GetName().Version;
 			_currentAssemblyVersion = version;
-			_applicationVersion = $"{version.Major}.{version.Minor}." + string.Format("{0} ({1})", version.Build, version.Revision);
+			_applicationVersion = $"{version.Major}.{version.Minor}.{version.Build} ({version.Revision})";
 		}
 
 		public bool IsVersionActual(string version)
 		{
-			Version version2 = new Version(version);
-			return _currentAssemblyVersion.CompareTo(version2) < 0;
+			return _currentAssemblyVersion.CompareTo(new Version(version)) < 0;
 		}
 
 		public string GetApplicationVersion()
