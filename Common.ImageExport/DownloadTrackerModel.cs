@@ -17,7 +17,7 @@ namespace Common.ImageExport
     {
         #region Fields
 
-        private readonly IDownloadTracker _uploadTracker;
+        private readonly IDownloadTracker _downloadTracker;
         private readonly IPluginManager _plugin;
         private List<Tuple<string, string, float>> _trackingData;
         private int _actionNumber = 1;
@@ -28,7 +28,7 @@ namespace Common.ImageExport
 
         internal DownloadTrackerModel()
         {
-            _uploadTracker = new DownloadTracker();
+            _downloadTracker = new DownloadTracker();
             _plugin = PluginManager.Instance;
             _trackingData = new List<Tuple<string, string, float>>();
         }
@@ -68,7 +68,7 @@ namespace Common.ImageExport
                     }
                 }
 
-                _uploadTracker.ImagesExported(count,
+                _downloadTracker.ImagesExported(count,
                     _trackingData[i].Item1,
                     _trackingData[i].Item2,
                     _trackingData[i].Item3,

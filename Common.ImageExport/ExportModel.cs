@@ -59,7 +59,7 @@ namespace Common.ImageExport
             bool isPlugin,
             StyleViewModel style)
         {
-            ((PubSubEvent)_eventAggregator.GetEvent<ProgressStatusChanged>()).Publish();
+            _eventAggregator.GetEvent<ProgressStatusChanged>().Publish();
             FakeProgressHelper progressHelper = new FakeProgressHelper(OnTipChanged, 10000);
             progressHelper.Start();
             try
@@ -88,7 +88,7 @@ namespace Common.ImageExport
                 loader.LoadImage();
                 MiplWrapper.MiplImage image = loader.Image;
 
-                ((PubSubEvent)_eventAggregator.GetEvent<ProgressStatusChanged>()).Publish();
+                _eventAggregator.GetEvent<ProgressStatusChanged>().Publish();
 
                 processor.AddImageLayer(image, 1);
                 
@@ -110,7 +110,7 @@ namespace Common.ImageExport
                     processor.SetParameterValue(2, 1, "AutoLensCorrectionOn", 100);
                 }
 
-                ((PubSubEvent)_eventAggregator.GetEvent<ProgressStatusChanged>()).Publish();
+                _eventAggregator.GetEvent<ProgressStatusChanged>().Publish();
 
                 // The preset goes to the layer after lens correction. This depends only on the
                 // setting, so a non-RAW file with the setting on leaves layer 2 unused.
@@ -132,7 +132,7 @@ namespace Common.ImageExport
                 }
 
 
-                ((PubSubEvent)_eventAggregator.GetEvent<ProgressStatusChanged>()).Publish();
+                _eventAggregator.GetEvent<ProgressStatusChanged>().Publish();
 
                 if (token.IsCancellationRequested)
                 {
@@ -181,7 +181,7 @@ namespace Common.ImageExport
 
         private void OnTipChanged()
         {
-            ((PubSubEvent)_eventAggregator.GetEvent<TipChanged>()).Publish();
+            _eventAggregator.GetEvent<TipChanged>().Publish();
         }
 
         /// <summary>
@@ -362,12 +362,12 @@ namespace Common.ImageExport
 
             // Rendering uses the source pixel size and DPI so the output keeps the original
             // dimensions.
-            RenderTargetBitmap resizedImage = new RenderTargetBitmap(
+            RenderTargetBitmap watermarkedImage = new RenderTargetBitmap(
                 bitmapSource.PixelWidth, bitmapSource.PixelHeight,
                 bitmapSource.DpiX, bitmapSource.DpiY, PixelFormats.Pbgra32);
-            resizedImage.Render(drawingVisual);
+            watermarkedImage.Render(drawingVisual);
 
-            return resizedImage;
+            return watermarkedImage;
         }
     }
 }

@@ -37,13 +37,13 @@ namespace Common.ImageExport
                 drawingContext.DrawImage(watermarkBitmapImage, rect);
             }
             // Output matches the source pixel size and DPI in premultiplied BGRA.
-            RenderTargetBitmap resizedImage = new RenderTargetBitmap(
+            RenderTargetBitmap watermarkedImage = new RenderTargetBitmap(
                               bitmapSource.PixelWidth, bitmapSource.PixelHeight,
                               bitmapSource.DpiX, bitmapSource.DpiY,
                               PixelFormats.Pbgra32);
-            resizedImage.Render(drawingVisual);
+            watermarkedImage.Render(drawingVisual);
 
-            return resizedImage;
+            return watermarkedImage;
         }
     }
 }
