@@ -91,14 +91,14 @@ namespace Common.ImageLoader.Models
 			// again.
 			CreateLoader( fullImage.OriginalUri.OriginalString, true );
 			var processingSize = ImageSizeHelper.GetSharingSize( _loader.GetOriginalSize() );
-			return GerProcessedImage( fullImage, _loader, token, processingSize, amount );
+			return GetProcessedImage( fullImage, _loader, token, processingSize, amount );
 		}
 
 		internal FullImage GetProcessedImage( IFullImage fullImage, CancellationToken token, int imageWidth, int imageHeight, double amount = 1.0, bool isOnlyThumbnail = false )
 		{
 			var processingSize = new Size( imageWidth, imageHeight );
 			CreateLoader( fullImage.OriginalUri.OriginalString, true );
-			return GerProcessedImage( fullImage, _loader, token, processingSize, amount, isOnlyThumbnail );
+			return GetProcessedImage( fullImage, _loader, token, processingSize, amount, isOnlyThumbnail );
 		}
 
 		internal string GetDefaultErrorText()
@@ -115,7 +115,7 @@ namespace Common.ImageLoader.Models
 		/// The processor stacks layers in order: 1 is the image, 2 is lens correction when it
 		/// applies, then the preset and, if any, the style on the next ids.
 		/// </summary>
-		private FullImage GerProcessedImage( IFullImage fullImage, Common.Core.ImageLoader loader, CancellationToken token,
+		private FullImage GetProcessedImage( IFullImage fullImage, Common.Core.ImageLoader loader, CancellationToken token,
 			Size processingSize, double amount = 1.0, bool isOnlyThumbnail = false )
 		{
 			// Checked only once at the start; cancelling after this point does not stop
@@ -160,7 +160,7 @@ namespace Common.ImageLoader.Models
 					processor.AddImageLayer( image, 1u );
 
 					var rawLensCorrectionEnabled = Path.GetExtension( fullImage.OriginalUri.OriginalString ).IsRaw() && isUseLensCorrection;
-					var preaperedImage = UpdateEffects( processor, imageSize, rawLensCorrectionEnabled, image, processingSize );
+					var preparedImage = UpdateEffects( processor, imageSize, rawLensCorrectionEnabled, image, processingSize );
 
 					// The preset goes just above the optional lens-correction layer: 3 with it, 2
 					// without.
@@ -179,11 +179,11 @@ namespace Common.ImageLoader.Models
 
 					if( isOnlyThumbnail )
 					{
-						resultImage = ProcessOnlyTumbnail( fullImage.OriginalUri.OriginalString, loader, processingSize, amount, processor, layerId, imageSize, preaperedImage, useColorTemperature );
+						resultImage = ProcessOnlyThumbnail( fullImage.OriginalUri.OriginalString, loader, processingSize, amount, processor, layerId, imageSize, preparedImage, useColorTemperature );
 					}
 					else
 					{
-						resultImage = ProcessFullImage( fullImage.OriginalUri.OriginalString, loader, processingSize, amount, processor, layerId, imageSize, preaperedImage, rawLensCorrectionEnabled, useColorTemperature  );
+						resultImage = ProcessFullImage( fullImage.OriginalUri.OriginalString, loader, processingSize, amount, processor, layerId, imageSize, preparedImage, rawLensCorrectionEnabled, useColorTemperature  );
 					}
 				}
 				else
@@ -211,32 +211,32 @@ namespace Common.ImageLoader.Models
 			// processed image.
 			processor.SetLayerOpacity( nextLayerId, 1f );
 			processor.StartProcessing( imageSize, processingSize );
-			var tumSize = GetTumbSize( out BitmapSource originalImage, processor, imageSize );
+			var thumbSize = GetThumbSize( out BitmapSource processedImage, processor, imageSize );
 
 			// The second pass blends the top two layers at the chosen amount for the thumbnail.
 			processor.SetLayerOpacity( nextLayerId - 1, (float)amount );
 			processor.SetLayerOpacity( nextLayerId, (float)amount );
-			processor.StartProcessing( imageSize, tumSize );
-			var processedImage = processor.GetResultImage( tumSize );
+			processor.StartProcessing( imageSize, thumbSize );
+			var thumbnail = processor.GetResultImage( thumbSize );
 
 			var fullImage = new FullImage
 			{
 				OriginalUri = new Uri( correctPath ),
 				OriginalImage = _originalImage,
-				ProcessedImage = originalImage,
+				ProcessedImage = processedImage,
 				PreparedImage = preparedImage ?? _originalImage,
 				IsLensCorrection = isUseLensCorrection,
 				IsColorTemperature = useColorTemperature,
 				OriginalSize = imageSize,
-				CashedSize = processingSize,
-				Thumbnail = processedImage,
+				CachedSize = processingSize,
+				Thumbnail = thumbnail,
 				ProcessAmount = amount
 			};
 
 			return fullImage;
 		}
 
-		private FullImage ProcessOnlyTumbnail( string correctPath, Common.Core.ImageLoader loader, Size processingSize, double amount, ProcessorWrapper processor, uint nextLayerId, Size imageSize, BitmapSource preparedImage, bool useColorTemperature )
+		private FullImage ProcessOnlyThumbnail( string correctPath, Common.Core.ImageLoader loader, Size processingSize, double amount, ProcessorWrapper processor, uint nextLayerId, Size imageSize, BitmapSource preparedImage, bool useColorTemperature )
 		{
 			// As for the full image, the processed image is the top layer at full opacity, so it is
 			// processed before it is read.
@@ -244,21 +244,21 @@ namespace Common.ImageLoader.Models
 			processor.StartProcessing( imageSize, processingSize );
 			processor.SetLayerOpacity( nextLayerId - 1, (float)amount );
 			processor.SetLayerOpacity( nextLayerId, (float)amount );
-			var tumSize = GetTumbSize( out BitmapSource originalImage, processor, imageSize );
-			processor.StartProcessing( imageSize, tumSize );
-			var processedImage = processor.GetResultImage( tumSize );
+			var thumbSize = GetThumbSize( out BitmapSource processedImage, processor, imageSize );
+			processor.StartProcessing( imageSize, thumbSize );
+			var thumbnail = processor.GetResultImage( thumbSize );
 
 			var fullImage = new FullImage
 			{
 				OriginalUri = new Uri( correctPath ),
 				OriginalImage = _originalImage,
-				ProcessedImage = originalImage,
+				ProcessedImage = processedImage,
 				PreparedImage = preparedImage ?? _originalImage,
 				IsLensCorrection = false,
 				IsColorTemperature = useColorTemperature,
 				OriginalSize = imageSize,
-				CashedSize = processingSize,
-				Thumbnail = processedImage,
+				CachedSize = processingSize,
+				Thumbnail = thumbnail,
 				ProcessAmount = amount
 			};
 
@@ -270,7 +270,7 @@ namespace Common.ImageLoader.Models
 		/// 6000x4000 gives 400x266, and 3000x4500 gives 266x400. A square image falls into the
 		/// height branch.
 		/// </summary>
-		private static Size GetTumbSize( out BitmapSource resultImage, ProcessorWrapper processor, Size imageSize )
+		private static Size GetThumbSize( out BitmapSource resultImage, ProcessorWrapper processor, Size imageSize )
 		{
 			resultImage = processor.GetResultImage();
 			Size thumbSize;

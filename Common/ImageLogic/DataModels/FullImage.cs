@@ -15,7 +15,7 @@ namespace Common.ImageLogic.DataModels
         /// <summary>
         /// The size the processed images were made at.
         /// </summary>
-        public System.Drawing.Size CashedSize { get; set; }
+        public System.Drawing.Size CachedSize { get; set; }
 
         public double ProcessAmount { get; set; }
 
