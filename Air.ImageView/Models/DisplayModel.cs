@@ -529,7 +529,7 @@ namespace Air.ImageView.Models
         /// Any lens correction or color temperature change reloads the selected image so it shows
         /// the new setting.
         /// </summary>
-        private void OnSettingChanged(bool b)
+        private void OnSettingChanged(bool isEnabled)
         {
             CheckInitialImage();
         }

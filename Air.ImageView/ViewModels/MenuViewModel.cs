@@ -89,9 +89,8 @@ namespace Air.ImageView.ViewModels
         {
             if (image != null)
             {
-                var extenstion = System.IO.Path.GetExtension(image.OriginalUri.OriginalString);
-                var isLensCorrectionEnabled = StateHelper.IsRaw(extenstion);
-                IsLensCorrectionEnabled = isLensCorrectionEnabled;
+                var extension = System.IO.Path.GetExtension(image.OriginalUri.OriginalString);
+                IsLensCorrectionEnabled = StateHelper.IsRaw(extension);
             }
         }
 

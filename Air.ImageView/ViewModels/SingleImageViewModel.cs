@@ -403,7 +403,7 @@ namespace Air.ImageView.ViewModels
 
             // Only the save-to-disk button is built here, so the Facebook and Twitter branches of
             // OnExportTo are reached only if other items are added.
-            ExportButtons = NewGetExportButtons();
+            ExportButtons = GetExportButtons();
             var mode = ApplicationState.Instance.CurrentMode;
             IsSingleImageMode = mode == ApplicationModesEnum.SingleMode;
             // Needs IsSingleImageMode set first, since the visibility rules read it.
@@ -573,7 +573,7 @@ namespace Air.ImageView.ViewModels
             Task.Run(() => _model.ShowPluginExport());
         }
 
-        private IList<ButtonItem> NewGetExportButtons()
+        private IList<ButtonItem> GetExportButtons()
         {
             var exportButtons = new List<ButtonItem>
             {
