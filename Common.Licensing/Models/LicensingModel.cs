@@ -419,35 +419,32 @@ namespace Common.Licensing.Models
 			{
 				return result;
 			}
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> values = new List<string>();
+			List<string> parameters = new List<string>();
 			foreach (KeyValuePair<string, string> datum in data)
 			{
-				list.Add(datum.Value);
-				list2.Add(datum.Key + "=" + WebUtility.UrlEncode(datum.Value));
+				values.Add(datum.Value);
+				parameters.Add(datum.Key + "=" + WebUtility.UrlEncode(datum.Value));
 			}
-			list.Add(_md5HashKey);
-			string str = GetMd5Hash(Aggregate(list, ""));
-			list2.Add("md5=" + str);
-			return Aggregate(list2, "&");
+			values.Add(_md5HashKey);
+			string md5 = GetMd5Hash(Aggregate(values, ""));
+			parameters.Add("md5=" + md5);
+			return Aggregate(parameters, "&");
 		}
 
 		private Dictionary<string, string> GetAnalyticsDataStartup()
 		{
-			string text = HardwareTool.GetUserHID();
-			string text2 = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
-			string text3 = GetClientId();
-			string text4 = "Load Image Screen";
-			string text5 = "At Launch";
-			string text6 = (PluginManager.Instance.IsPluginMode ? "Plugin Started" : "Standalone Started");
+			string uid = HardwareTool.GetUserHID();
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string clientId = GetClientId();
 			Dictionary<string, string> dictionary = new Dictionary<string, string>
 			{
-				["UID"] = text,
-				["Date"] = text2,
-				["CID"] = text3,
-				["Screen"] = text4,
-				["Category"] = text5,
-				["Action"] = text6,
+				["UID"] = uid,
+				["Date"] = date,
+				["CID"] = clientId,
+				["Screen"] = "Load Image Screen",
+				["Category"] = "At Launch",
+				["Action"] = PluginManager.Instance.IsPluginMode ? "Plugin Started" : "Standalone Started",
 				["Label"] = string.Empty,
 				["Version"] = _version,
 				["Bundle_id"] = _bundleId.ToString(),
@@ -456,29 +453,27 @@ namespace Common.Licensing.Models
 			if (PluginManager.Instance.IsPluginMode)
 			{
 				string pluginName = PluginManager.Instance.GetPluginName();
-				string value = JsonConvert.SerializeObject(new StartupData
+				string appData = JsonConvert.SerializeObject(new StartupData
 				{
 					From = pluginName
 				});
-				dictionary.Add("appData", value);
+				dictionary.Add("appData", appData);
 			}
 			return dictionary;
 		}
 
 		private Dictionary<string, string> GetActivatedAnalyticsDataStartup()
 		{
-			string text = HardwareTool.GetUserHID();
-			string text2 = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string uid = HardwareTool.GetUserHID();
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text3 = "At Launch";
-			string text4 = "Activated";
 			return new Dictionary<string, string>
 			{
-				["UID"] = text,
-				["Date"] = text2,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
-				["Category"] = text3,
-				["Action"] = text4,
+				["Category"] = "At Launch",
+				["Action"] = "Activated",
 				["Version"] = _version,
 				["Bundle_id"] = _bundleId.ToString(),
 				["isTrial"] = _isTrial
@@ -506,56 +501,56 @@ namespace Common.Licensing.Models
 
 		private Dictionary<string, string> GetAnalyticsDataHardware()
 		{
-			string text = HardwareTool.GetUserHID();
+			string uid = HardwareTool.GetUserHID();
 			string clientId = GetClientId();
 			string windowsVersion = GetWindowsVersion();
-			string text2 = HardwareTool.GetDevicePropertyList("Win32_ComputerSystem", "Manufacturer").FirstOrDefault();
-			string text3 = HardwareTool.GetDevicePropertyList("Win32_ComputerSystem", "Model").FirstOrDefault();
-			string text4 = text2 + " " + text3;
-			List<string> devicePropertyList = HardwareTool.GetDevicePropertyList("Win32_Processor", "Name");
-			string text5 = Aggregate(devicePropertyList, ";");
+			string manufacturer = HardwareTool.GetDevicePropertyList("Win32_ComputerSystem", "Manufacturer").FirstOrDefault();
+			string model = HardwareTool.GetDevicePropertyList("Win32_ComputerSystem", "Model").FirstOrDefault();
+			string deviceModel = manufacturer + " " + model;
+			List<string> processorNames = HardwareTool.GetDevicePropertyList("Win32_Processor", "Name");
+			string processors = Aggregate(processorNames, ";");
 			List<string> memoryList = HardwareTool.GetDevicePropertyList("Win32_PhysicalMemory", "Capacity");
-			string text6 = memoryList.Count > 0 ? memoryList.Sum(capacity => ulong.TryParse(capacity, out ulong bytes) ? (decimal)bytes : 0).ToString() : null;
-			string text7 = BytesToGbytes(text6) + "Gb";
-			List<string> devicePropertyList2 = HardwareTool.GetDevicePropertyList("Win32_VideoController", "Name");
-			List<string> devicePropertyList3 = HardwareTool.GetDevicePropertyList("Win32_VideoController", "AdapterRAM");
-			List<string> value = new List<string>();
-			if (devicePropertyList2.Count == devicePropertyList3.Count)
+			string memoryBytes = memoryList.Count > 0 ? memoryList.Sum(capacity => ulong.TryParse(capacity, out ulong bytes) ? (decimal)bytes : 0).ToString() : null;
+			string ram = BytesToGbytes(memoryBytes) + "Gb";
+			List<string> videoNames = HardwareTool.GetDevicePropertyList("Win32_VideoController", "Name");
+			List<string> videoMemories = HardwareTool.GetDevicePropertyList("Win32_VideoController", "AdapterRAM");
+			List<string> videoList = new List<string>();
+			if (videoNames.Count == videoMemories.Count)
 			{
-				for (int i = 0; i < devicePropertyList2.Count; i++)
+				for (int i = 0; i < videoNames.Count; i++)
 				{
-					string arg = BytesToGbytes(devicePropertyList3[i]);
-					value.Add($"{devicePropertyList2[i]} ({arg}Gb)");
+					string videoMemory = BytesToGbytes(videoMemories[i]);
+					videoList.Add($"{videoNames[i]} ({videoMemory}Gb)");
 				}
 			}
 			else
 			{
-				value = devicePropertyList2;
+				videoList = videoNames;
 			}
-			string text8 = Aggregate(value, ";");
+			string videos = Aggregate(videoList, ";");
 			string currentResolution = GetCurrentResolution();
-			List<string> list = GeAllResolutions();
-			string text9 = Aggregate(list, ";");
+			List<string> resolutions = GetAllResolutions();
+			string allResolutions = Aggregate(resolutions, ";");
 			return new Dictionary<string, string>
 			{
-				["UID"] = text,
+				["UID"] = uid,
 				["CID"] = clientId,
 				["OsVersion"] = windowsVersion,
-				["DeviceModel"] = text4,
-				["Processors"] = text5,
-				["RAM"] = text7,
-				["Videos"] = text8,
+				["DeviceModel"] = deviceModel,
+				["Processors"] = processors,
+				["RAM"] = ram,
+				["Videos"] = videos,
 				["CurrentResolution"] = currentResolution,
-				["AllResolutions"] = text9
+				["AllResolutions"] = allResolutions
 			};
 		}
 
 		private Dictionary<string, string> GetExportData(int quantity, string format, string colorProfile)
 		{
-			string text = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text2 = HardwareTool.GetUserHID();
-			string value = JsonConvert.SerializeObject(new ExportData
+			string uid = HardwareTool.GetUserHID();
+			string appData = JsonConvert.SerializeObject(new ExportData
 			{
 				Quantity = quantity,
 				Format = format,
@@ -564,50 +559,50 @@ namespace Common.Licensing.Models
 			});
 			return new Dictionary<string, string>
 			{
-				["UID"] = text2,
-				["Date"] = text,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
 				["Bundle_id"] = _bundleId.ToString(),
 				["isTrial"] = _isTrial,
 				["Category"] = "Export image",
 				["Action"] = "Export",
 				["Version"] = _version,
-				["appData"] = value
+				["appData"] = appData
 			};
 		}
 
 		private Dictionary<string, string> GetImageEditData(string style)
 		{
-			string text = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text2 = HardwareTool.GetUserHID();
-			string value = JsonConvert.SerializeObject(new ImageEditData
+			string uid = HardwareTool.GetUserHID();
+			string appData = JsonConvert.SerializeObject(new ImageEditData
 			{
 				Style = style
 			});
 			return new Dictionary<string, string>
 			{
-				["UID"] = text2,
-				["Date"] = text,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
 				["Bundle_id"] = _bundleId.ToString(),
 				["isTrial"] = _isTrial,
 				["Category"] = "Image edit",
 				["Action"] = "Style selected",
 				["Version"] = _version,
-				["appData"] = value
+				["appData"] = appData
 			};
 		}
 
 		private Dictionary<string, string> GetNewStyleData()
 		{
-			string text = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text2 = HardwareTool.GetUserHID();
+			string uid = HardwareTool.GetUserHID();
 			return new Dictionary<string, string>
 			{
-				["UID"] = text2,
-				["Date"] = text,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
 				["Bundle_id"] = _bundleId.ToString(),
 				["isTrial"] = _isTrial,
@@ -619,42 +614,42 @@ namespace Common.Licensing.Models
 
 		private Dictionary<string, string> GetStyleData(IReadOnlyCollection<string> stylePathes)
 		{
-			string text = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text2 = HardwareTool.GetUserHID();
-			List<string> list = stylePathes.Select(Path.GetFileNameWithoutExtension).ToList();
+			string uid = HardwareTool.GetUserHID();
+			List<string> styleNames = stylePathes.Select(Path.GetFileNameWithoutExtension).ToList();
 			StylesData stylesData = new StylesData
 			{
 				Quantity = stylePathes.Count
 			};
-			foreach (string item in list)
+			foreach (string styleName in styleNames)
 			{
-				stylesData.Styles.Add(item);
+				stylesData.Styles.Add(styleName);
 			}
-			string value = JsonConvert.SerializeObject(stylesData);
+			string appData = JsonConvert.SerializeObject(stylesData);
 			return new Dictionary<string, string>
 			{
-				["UID"] = text2,
-				["Date"] = text,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
 				["Bundle_id"] = _bundleId.ToString(),
 				["isTrial"] = _isTrial,
 				["Category"] = "Image edit",
 				["Action"] = "Add new style",
 				["Version"] = _version,
-				["appData"] = value
+				["appData"] = appData
 			};
 		}
 
 		private Dictionary<string, string> GetStartTrialData(string email)
 		{
-			string text = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text2 = HardwareTool.GetUserHID();
+			string uid = HardwareTool.GetUserHID();
 			return new Dictionary<string, string>
 			{
-				["UID"] = text2,
-				["Date"] = text,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
 				["Bundle_id"] = _bundleId.ToString(),
 				["Version"] = _version,
@@ -715,30 +710,30 @@ namespace Common.Licensing.Models
 
 		private Dictionary<string, string> GetImportData(IEnumerable<string> imagePathes)
 		{
-			string text = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+			string date = DateTime.UtcNow.ToString("yyyyMMddHHmmss");
 			string clientId = GetClientId();
-			string text2 = HardwareTool.GetUserHID();
-			List<string> list = imagePathes.ToList();
+			string uid = HardwareTool.GetUserHID();
+			List<string> paths = imagePathes.ToList();
 			ImportData importData = new ImportData
 			{
-				Quantity = list.Count
+				Quantity = paths.Count
 			};
-			foreach (string item in list)
+			foreach (string path in paths)
 			{
-				importData.AddDataPair(Path.GetExtension(item), new FileInfo(item).Length);
+				importData.AddDataPair(Path.GetExtension(path), new FileInfo(path).Length);
 			}
-			string value = JsonConvert.SerializeObject(importData);
+			string appData = JsonConvert.SerializeObject(importData);
 			return new Dictionary<string, string>
 			{
-				["UID"] = text2,
-				["Date"] = text,
+				["UID"] = uid,
+				["Date"] = date,
 				["CID"] = clientId,
 				["Bundle_id"] = _bundleId.ToString(),
 				["isTrial"] = _isTrial,
 				["Category"] = "Load image",
 				["Action"] = "Import",
 				["Version"] = _version,
-				["appData"] = value
+				["appData"] = appData
 			};
 		}
 
@@ -829,15 +824,14 @@ namespace Common.Licensing.Models
 			return GetResolution(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size);
 		}
 
-		private List<string> GeAllResolutions()
+		private List<string> GetAllResolutions()
 		{
-			List<string> list = new List<string>();
-			foreach (System.Windows.Forms.Screen allScreen in System.Windows.Forms.Screen.AllScreens)
+			List<string> resolutions = new List<string>();
+			foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens)
 			{
-				string item = GetResolution(allScreen.Bounds.Size);
-				list.Add(item);
+				resolutions.Add(GetResolution(screen.Bounds.Size));
 			}
-			return list;
+			return resolutions;
 		}
 
 		private string GetResolution(System.Drawing.Size resolution)
@@ -852,31 +846,31 @@ namespace Common.Licensing.Models
 				return string.Empty;
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(input);
-			using (MD5 mD = MD5.Create())
+			using (MD5 md5 = MD5.Create())
 			{
-				return EncodingTool.ByteArrayToString(mD.ComputeHash(bytes));
+				return EncodingTool.ByteArrayToString(md5.ComputeHash(bytes));
 			}
 		}
 
 		private string GetWindowsVersion()
 		{
-			string text = string.Empty;
+			string productName = string.Empty;
 			try
 			{
-				text = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", "ProductName", "").ToString();
+				productName = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", "ProductName", "").ToString();
 			}
 			catch
 			{
 			}
-			return text;
+			return productName;
 		}
 
 		private string BytesToGbytes(string bytes)
 		{
 			string result = string.Empty;
-			if (ulong.TryParse(bytes, out var result2))
+			if (ulong.TryParse(bytes, out var byteCount))
 			{
-				result = ((double)result2 / 1024.0 / 1024.0 / 1024.0).ToString("F1");
+				result = (byteCount / 1024.0 / 1024.0 / 1024.0).ToString("F1");
 			}
 			return result;
 		}
@@ -884,9 +878,9 @@ namespace Common.Licensing.Models
 		private string Aggregate(IEnumerable<string> stringList, string separator = "")
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (string @string in stringList)
+			foreach (string item in stringList)
 			{
-				stringBuilder.Append(@string + separator);
+				stringBuilder.Append(item + separator);
 			}
 			if (stringBuilder.Length >= separator.Length)
 			{
